@@ -97,6 +97,7 @@ public class JobTests
     public void TouchingPlayerTakesTheBallToItsActionController()
     {
         Start(takeBall: true);
+        Assert.Same(Player, Control.controller);
         Frames(30);
         Near(Player.transform.Find("ActionController").position, Ball.transform.position);
     }
