@@ -68,7 +68,10 @@ void Move(float horizontal, float vertical, bool sprint, int frames, string what
         Engine.Frame();
         frame++;
         for (var w = 0; w < watched.Length; w++)
-            if ($"{watched[w].Value()}" != last[w]) Say($"  {watched[w].Label}: {last[w] = $"{watched[w].Value()}"}");
+        {
+            var now = $"{watched[w].Value()}";
+            if (now != last[w]) Say($"  {watched[w].Label}: {last[w] = now}");
+        }
     }
     Say($"  Player1 at {player.transform.position} facing {player.transform.rotation.eulerAngles.y:0}, ball at {ball.transform.position}, camera at {Camera.main.transform.position}, label at {player.transform.Find("PlayernameText").position}");
 }
