@@ -16,7 +16,6 @@ Say($"ball spawned at {ball.transform.position}, kinematic: {ball.GetComponent<R
 Say($"camera target: {Camera.main.GetComponent<CameraFollow>().target.gameObject.name}");
 var watched = new (string Label, Func<object> Value)[]
 {
-    ("Player1 touches the ball", () => (ball.transform.position - player.transform.position).sqrMagnitude < 1),
     ("ball holder", () => ball.GetComponent<BallControl>().controller?.name ?? "nobody"),
     ("ball velocity", () => ball.GetComponent<Rigidbody>().velocity),
     ("ball shader", () => ball.GetComponent<MeshRenderer>().material.shader.name),
@@ -38,7 +37,7 @@ Move(0, 1, true, 15, "sprint north with the ball");
 Move(0, 0, false, 10, "stop");
 Drag(0, player.transform.Find("ActionController").position + new Vector3(0, 0, 5), "pass north (left drag)");
 Move(0, 0, false, 10, "stand");
-Move(0, 1, true, 15, "sprint after the ball during the timeout");
+Move(0, 1, true, 15, "sprint onto the ball during the timeout: it is refused");
 Move(0, 0, false, 30, "stand while the ball rolls on");
 Move(0, 1, true, 30, "sprint after the ball again");
 Move(0, 0, false, 10, "stop");

@@ -1,6 +1,5 @@
-// Small replacement for Mirror in host mode, in one process: the host's scene is every peer's, so
-// spawning has nothing to send, and with no weaver [Command], [ClientRpc], [ServerCallback] and
-// [SyncVar] are plain attributes whose methods and fields run in place, as on the host.
+// Small replacement for Mirror in host mode, in one process: every object is on the server, and
+// with no weaver [Command], [ClientRpc], [ServerCallback] and [SyncVar] are plain attributes.
 using System;
 using UnityEngine;
 

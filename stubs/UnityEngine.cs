@@ -1,6 +1,5 @@
-// Stand-in for the Unity engine, which cannot run here: only the members src/ calls, plus the
-// engine's own part that makes them run (scene and templates, frames, a box-collider physics
-// step, a straight-down camera and the input device). It renders nothing.
+// Stand-in for the Unity engine, which cannot run here: the members src/ calls and the scene,
+// frames, physics, camera and input that make them run. It renders nothing.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -106,17 +105,14 @@ public class Transform : Component, System.Collections.IEnumerable
     public Vector3 localPosition;
     public Quaternion localRotation;
 
-    // Setting the parent keeps the world position and turn, as Unity does.
     public Transform parent
     {
         get => parentTransform;
         set
         {
-            var (worldPosition, worldRotation) = (position, rotation);
             parentTransform?.children.Remove(this);
             parentTransform = value;
             value?.children.Add(this);
-            (position, rotation) = (worldPosition, worldRotation);
         }
     }
 
