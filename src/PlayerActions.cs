@@ -144,6 +144,10 @@ public class PlayerActions : NetworkBehaviour
             return;
         }
 
+        // The server's copy of the kicker is blocked too, as the server decides who takes the ball.
+        GetComponent<PlayerControl>().canBallControl = false;
+        GetComponent<PlayerControl>().controlTimeout = true;
+
         // Control is cleared before the force is added, so Update stops lerping the ball back to
         // the kicker.
         Ball.GetComponent<BallControl>().isControlled = false;

@@ -94,7 +94,7 @@ public class PlayerControl : NetworkBehaviour
     void Update()
     {
     
-        if (hasAuthority && controlTimeout)
+        if ((hasAuthority || isServer) && controlTimeout)
         {
             // Counts down one second after a pass or shot, then timerEnded lets the player take
             // the ball again.

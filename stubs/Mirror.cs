@@ -26,6 +26,7 @@ public class NetworkBehaviour : MonoBehaviour
 {
     // True only for objects that the host's own connection owns.
     public bool hasAuthority => GetComponent<NetworkIdentity>()?.connectionToClient is { } owner && owner == NetworkServer.localConnection;
+    public bool isServer => true;
     public virtual void OnStartLocalPlayer() { }
 }
 

@@ -17,6 +17,8 @@ public class JobTests
     static void Near(Vector3 expected, Vector3 actual) => Assert.True((expected - actual).sqrMagnitude < 1e-4f);
     static string Text(string name) => GameObject.Find(name).GetComponent<TextMeshProUGUI>().text;
 
+    static readonly MethodInfo command = typeof(PlayerActions).GetMethod("CmdBallAddForce", BindingFlags.Instance | BindingFlags.NonPublic);
+
     static void Frames(int count, float vertical = 0)
     {
         Input.axes["Vertical"] = vertical;
@@ -122,18 +124,25 @@ public class JobTests
     {
         Start();
         Click(0);
-        var command = typeof(PlayerActions).GetMethod("CmdBallAddForce", BindingFlags.Instance | BindingFlags.NonPublic);
         command.Invoke(Player.GetComponent<PlayerActions>(), [40, Vector3.zero, new Vector3(0, 0, 5)]);
         Control.controller = Player;
         command.Invoke(Player.GetComponent<PlayerActions>(), [50, Vector3.zero, new Vector3(0, 0, 5)]);
         Near(Vector3.zero, Ball.GetComponent<Rigidbody>().velocity);
     }
 
-    [Fact]
-    public void BallIsRefusedDuringTheTimeoutAndTakenAfter()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void BallIsRefusedDuringTheTimeoutAndTakenAfter(bool remote)
     {
         Start(takeBall: true);
-        Click(0);
+        if (remote)
+        {
+            // A remote holder's kick reaches the server only as its command.
+            Player.GetComponent<NetworkIdentity>().AssignClientAuthority(new NetworkConnection(1));
+            command.Invoke(Player.GetComponent<PlayerActions>(), [40, Vector3.zero, new Vector3(0, 0, 5)]);
+        }
+        else Click(0);
         Touch();
         Assert.Null(Control.controller);
         Frames(46);
