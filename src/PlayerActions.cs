@@ -70,7 +70,7 @@ public class PlayerActions : NetworkBehaviour
         {
 
             // set dir & go
-            if (Ball.GetComponent<BallControl>().controller == Player)
+            if (hasAuthority && Ball.GetComponent<BallControl>().controller == Player)
             {
                 // The force is the line's own length times 40, so a longer drag gives a harder
                 // pass; the right button below uses 60 for shots.
@@ -109,7 +109,7 @@ public class PlayerActions : NetworkBehaviour
         {
 
             // set dir & go
-            if (Ball.GetComponent<BallControl>().controller == Player)
+            if (hasAuthority && Ball.GetComponent<BallControl>().controller == Player)
             {
                 CmdBallAddForce(60, lineRenderer.GetPosition(0), lineRenderer.GetPosition(1));
                 Player.GetComponent<PlayerControl>().canBallControl = false;
@@ -161,6 +161,7 @@ public class PlayerActions : NetworkBehaviour
     [Command]
     void CmdReferenceBall(GameObject Player, GameObject Ball)
     {
+        Player.GetComponent<PlayerActions>().Ball = Ball;
         RpcReferenceBall(Player, Ball);
     }
     [ClientRpc]

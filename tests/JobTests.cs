@@ -123,6 +123,7 @@ public class JobTests
     public void ReleaseOrCommandWithoutTheRightsKicksNothing()
     {
         Start();
+        manager.OnServerAddPlayer(new NetworkConnection(1));
         Click(0);
         command.Invoke(Player.GetComponent<PlayerActions>(), [40, Vector3.zero, new Vector3(0, 0, 5)]);
         Control.controller = Player;
