@@ -40,6 +40,7 @@ public class MatchManager : NetworkBehaviour
         string min = this.min.ToString("00");
         GameObject.Find("TimeText").GetComponent<TextMeshProUGUI>().text = min + ":" + seg;
     }
+    [ServerCallback]
     void AddSecond()
     {
         sec = sec + 1;
