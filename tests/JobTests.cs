@@ -17,8 +17,6 @@ public class JobTests
     static void Near(Vector3 expected, Vector3 actual) => Assert.True((expected - actual).sqrMagnitude < 1e-4f);
     static string Text(string name) => GameObject.Find(name).GetComponent<TextMeshProUGUI>().text;
 
-    static readonly MethodInfo command = typeof(PlayerActions).GetMethod("CmdBallAddForce", BindingFlags.Instance | BindingFlags.NonPublic);
-
     static void Frames(int count, float vertical = 0)
     {
         Input.axes["Vertical"] = vertical;
@@ -30,6 +28,10 @@ public class JobTests
         manager.StartHost();
         if (takeBall) Frames(12, 1);
     }
+
+    // Player1's CmdBallAddForce as it reaches the server, aimed 5 units north.
+    void Command(int speed) => typeof(PlayerActions).GetMethod("CmdBallAddForce", BindingFlags.Instance | BindingFlags.NonPublic)
+        .Invoke(Player.GetComponent<PlayerActions>(), [speed, Vector3.zero, new Vector3(0, 0, 5)]);
 
     void Click(int button)
     {
@@ -125,9 +127,9 @@ public class JobTests
         Start();
         manager.OnServerAddPlayer(new NetworkConnection(1));
         Click(0);
-        command.Invoke(Player.GetComponent<PlayerActions>(), [40, Vector3.zero, new Vector3(0, 0, 5)]);
+        Command(40);
         Control.controller = Player;
-        command.Invoke(Player.GetComponent<PlayerActions>(), [50, Vector3.zero, new Vector3(0, 0, 5)]);
+        Command(50);
         Near(Vector3.zero, Ball.GetComponent<Rigidbody>().velocity);
     }
 
@@ -141,7 +143,7 @@ public class JobTests
         {
             // A remote holder's kick reaches the server only as its command.
             Player.GetComponent<NetworkIdentity>().AssignClientAuthority(new NetworkConnection(1));
-            command.Invoke(Player.GetComponent<PlayerActions>(), [40, Vector3.zero, new Vector3(0, 0, 5)]);
+            Command(40);
         }
         else Click(0);
         Touch();
