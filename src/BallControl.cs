@@ -46,14 +46,13 @@ public class BallControl : NetworkBehaviour
         {
             // The ball is held at the controller's child named "ActionController"; a player
             // without that child makes Find return null and this line throws.
-            var controllerPos = controller.transform.Find("ActionController").transform.position;
+            var controllerPos = controller.transform.Find("ActionController").position;
             // Lerping 26% of the remaining gap per frame makes the ball trail the holder smoothly
             // instead of snapping to it.
-            transform.position = Vector3.Lerp(this.transform.position, new Vector3(controllerPos.x, controllerPos.y, controllerPos.z), 0.26f);
+            transform.position = Vector3.Lerp(this.transform.position, controllerPos, 0.26f);
         }
 
 
-        Ray raycast = new Ray(this.transform.position, Camera.main.transform.position - this.transform.position);
         Vector3 direction = this.gameObject.transform.position - Camera.main.transform.position;
         RaycastHit hit;
         // The ray runs from the camera towards the ball; if the first thing hit is not tagged

@@ -36,9 +36,7 @@ public class MatchManager : NetworkBehaviour
         AddSecond();
         timer = 1f;
 
-        string seg = sec.ToString("00");
-        string min = this.min.ToString("00");
-        GameObject.Find("TimeText").GetComponent<TextMeshProUGUI>().text = min + ":" + seg;
+        GameObject.Find("TimeText").GetComponent<TextMeshProUGUI>().text = min.ToString("00") + ":" + sec.ToString("00");
     }
     [ServerCallback]
     void AddSecond()
