@@ -76,9 +76,9 @@ public class BallControl : NetworkBehaviour
     /// Runs only on the server, so clients touching the ball never change who holds it.
     /// </summary>
     [ServerCallback]
-    void BallChangeControl(GameObject Collider)
+    void BallChangeControl(GameObject player)
     {
-        controller = Collider.gameObject;
+        controller = player;
         isControlled = true;
     }
 }

@@ -71,9 +71,9 @@ public class MatchManager : NetworkBehaviour
     }
 
     [ClientRpc]
-    void RpcChangeScore(string Object, int Score)                     // RPC
+    void RpcChangeScore(string textName, int Score)                     // RPC
     {
-        GameObject.Find(Object).GetComponent<TextMeshProUGUI>().text = Score.ToString();
+        GameObject.Find(textName).GetComponent<TextMeshProUGUI>().text = Score.ToString();
 
     }
 

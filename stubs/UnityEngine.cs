@@ -67,7 +67,6 @@ public class GameObject : Object
         all.Add(this);
     }
 
-    public GameObject gameObject => this;
     bool InScene => transform.parent == null ? !isPrefab : transform.parent.gameObject.InScene;
     internal static List<GameObject> Scene => all.Where(g => g.InScene).ToList();
     internal static List<T> SceneParts<T>() => Scene.SelectMany(g => g.components).OfType<T>().ToList();
