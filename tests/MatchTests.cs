@@ -8,7 +8,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 // Each test builds the example's scene, starts the host and runs frames with input, as the program does.
-public class JobTests
+public class MatchTests
 {
     readonly NetworkManagerFTC manager = Match.Build();
     GameObject Ball => GameObject.FindWithTag("Ball");
