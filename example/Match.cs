@@ -60,6 +60,9 @@ public static class Match
         return manager;
     }
 
+    // What a scoreboard text in the scene shows.
+    public static string Text(string name) => GameObject.Find(name).GetComponent<TextMeshProUGUI>().text;
+
     static Collider Box(GameObject obj, Vector3 position, Vector3 size)
     {
         obj.transform.position = position;

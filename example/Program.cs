@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Mirror;
-using TMPro;
 using UnityEngine;
 
 // Plays a short host match with a scripted input device and prints what the game's code does.
@@ -22,9 +21,9 @@ var watched = new (string Label, Func<object> Value)[]
     ("Player1 speed", () => control.speed),
     ("Player1 may take the ball", () => control.canBallControl),
     ("aim line", () => $"{line.material?.name} {line.GetPosition(0)} -> {line.GetPosition(1)}"),
-    ("HomeScore", () => Text("HomeScore")),
-    ("AwayScore", () => Text("AwayScore")),
-    ("TimeText", () => Text("TimeText")),
+    ("HomeScore", () => Match.Text("HomeScore")),
+    ("AwayScore", () => Match.Text("AwayScore")),
+    ("TimeText", () => Match.Text("TimeText")),
 };
 var last = watched.Select(w => $"{w.Value()}").ToArray();
 
@@ -48,8 +47,6 @@ Move(0, 1, false, 5, "a second client joins; the host's input moves only its own
 Who();
 
 void Say(string text) => Console.WriteLine($"[{frame,3}] {text}");
-
-string Text(string name) => GameObject.Find(name).GetComponent<TextMeshProUGUI>().text;
 
 void Who()
 {

@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Reflection;
 using Mirror;
-using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -15,7 +14,6 @@ public class MatchTests
     GameObject Player => GameObject.Find("Player1");
     BallControl Control => Ball.GetComponent<BallControl>();
     static void Near(Vector3 expected, Vector3 actual) => Assert.True((expected - actual).sqrMagnitude < 1e-4f);
-    static string Text(string name) => GameObject.Find(name).GetComponent<TextMeshProUGUI>().text;
 
     static void Frames(int count, float vertical = 0)
     {
@@ -172,8 +170,8 @@ public class MatchTests
         Start();
         Ball.transform.position = GameObject.Find(goal).transform.position;
         Frames(1);
-        Assert.Equal("1", Text(scored));
-        Assert.Null(Text(other));
+        Assert.Equal("1", Match.Text(scored));
+        Assert.Null(Match.Text(other));
     }
 
     [Fact]
@@ -181,10 +179,10 @@ public class MatchTests
     {
         Start();
         Frames(7);
-        Assert.Equal("00:01", Text("TimeText"));
+        Assert.Equal("00:01", Match.Text("TimeText"));
         GameObject.Find("MatchManager").GetComponent<MatchManager>().sec = 59;
         Frames(7);
-        Assert.Equal("01:00", Text("TimeText"));
+        Assert.Equal("01:00", Match.Text("TimeText"));
     }
 
     [Fact]
